@@ -1,0 +1,65 @@
+using System;
+using System.Windows.Forms;
+
+namespace TalsaZo.Listener.Processors
+{
+    /// <summary>
+    /// Handles one reply datagram from the weather server; byte 1 selects the status, and the
+    /// endpoint argument is not kept.
+    /// </summary>
+    class WeatherServerDataProcessor
+    {
+        private Form1 callback;
+        private byte[] data;
+
+        public WeatherServerDataProcessor(System.Net.IPEndPoint ep, byte[] data, Form1 callback)
+        {
+            this.data = data;
+            this.callback = callback;
+        }
+
+        public void ThreadLoop(Object threadContext)
+        {
+            // Shorter or missing replies are dropped silently, so the label keeps its previous
+            // text.
+            if (callback != null && data != null && data.Length >= 2)
+            {
+                if (data[1] == 0x00)
+                {
+                    // Invoke runs on the form's UI thread and blocks this worker until the label
+                    // is updated.
+                    callback.Invoke((MethodInvoker)delegate
+                    {
+                        callback.lblWeatherMessage.Text = "No weather plugin with identifier: " + callback.txtrF2WSPluginPort.Text;
+                    });
+                }
+                else if (data[1] == 0x01)
+                {
+                    callback.Invoke((MethodInvoker)delegate
+                    {
+                        callback.lblWeatherMessage.Text = "Weather plugin " + callback.txtrF2WSPluginPort.Text + " is not running. Retry later.";
+                    });
+                }
+                else if (data[1] == 0x02 && data.Length >= 2 + 2 * sizeof(double))
+                {
+                    Program.configuration.realtimeConfig.ownLatitude = BitConverter.ToDouble(data, 2);
+                    Program.configuration.realtimeConfig.ownLongitude = BitConverter.ToDouble(data, 2 + sizeof(double));
+
+                    callback.Invoke((MethodInvoker)delegate
+                    {
+                        callback.lblWeatherMessage.Text = "Track location: lat=" + Program.configuration.realtimeConfig.ownLatitude + " / lon=" + Program.configuration.realtimeConfig.ownLongitude;
+                        // The timer is started inside the UI delegate, after the coordinates are
+                        // stored, so it never sees stale values.
+                        Program.configuration.realtimeConfig.StartOrRestartTimer();
+
+                        callback.btCallrF2WS.Enabled = false;
+                        callback.btStopCollectRadar.Enabled = true;
+                        // Invariant culture keeps a dot as decimal separator here, unlike the
+                        // culture-dependent message above.
+                        callback.lblRadarCoordinate.Text = "lat= " + Program.configuration.realtimeConfig.ownLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + " / lon= " + Program.configuration.realtimeConfig.ownLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    });
+                }
+            }
+        }
+    }
+}
