@@ -178,7 +178,7 @@ namespace TalsaZo.Listener
             }
         }
 
-        private static String getString(byte[] data, int offset, int length)
+        internal static String getString(byte[] data, int offset, int length)
         {
             if (offset < 0 || offset >= data.Length)
             {

@@ -40,7 +40,7 @@ namespace TalsaZo.Utils
             min = min % 60;
             // Rounding to three decimals first keeps the millisecond step below from landing on
             // values like 249.
-            seconds = (float)Math.Round(seconds - (min * 60), 3);
+            seconds = (float)Math.Round(seconds - (hour * 3600 + min * 60), 3);
             int millis = (int)(Math.Round((Double)(seconds - Math.Floor(seconds)) * 1000) + 0);
             seconds = (int)seconds;
 
@@ -50,9 +50,9 @@ namespace TalsaZo.Utils
                 result += hour + ":";
             }
             //mm:
-            if (min > 0)
+            if (min > 0 || hour > 0)
             {
-                if (allDigits && min < 10)
+                if ((allDigits || hour > 0) && min < 10)
                     result += "0";
                 result += min + ":";
             }
@@ -62,7 +62,7 @@ namespace TalsaZo.Utils
             }
 
             // Seconds get a leading zero only when a minute part comes before them.
-            if ((allDigits || min > 0) && seconds < 10)
+            if ((allDigits || hour > 0 || min > 0) && seconds < 10)
             {
                 result += "0";
             }
@@ -86,11 +86,10 @@ namespace TalsaZo.Utils
                 }
                 else
                 {
-                    // Unpadded, a leftover of 5 ms prints as ".5", so this form is only exact for
-                    // values like 500.
+                    // Unpadded, only the trailing zeros of the milliseconds are dropped.
                     if (millis > 0)
                     {
-                        result += "." + millis;
+                        result += "." + millis.ToString("000").TrimEnd('0');
                     }
                 }
             }

@@ -47,16 +47,9 @@ namespace TalsaZo.Listener.Processors
 
                     callback.Invoke((MethodInvoker)delegate
                     {
-                        callback.lblWeatherMessage.Text = "Track location: lat=" + Program.configuration.realtimeConfig.ownLatitude + " / lon=" + Program.configuration.realtimeConfig.ownLongitude;
                         // The timer is started inside the UI delegate, after the coordinates are
                         // stored, so it never sees stale values.
-                        Program.configuration.realtimeConfig.StartOrRestartTimer();
-
-                        callback.btCallrF2WS.Enabled = false;
-                        callback.btStopCollectRadar.Enabled = true;
-                        // Invariant culture keeps a dot as decimal separator here, unlike the
-                        // culture-dependent message above.
-                        callback.lblRadarCoordinate.Text = "lat= " + Program.configuration.realtimeConfig.ownLatitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + " / lon= " + Program.configuration.realtimeConfig.ownLongitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                        callback.ShowTrackLocation();
                     });
                 }
             }
