@@ -102,13 +102,13 @@ namespace TalsaZo.Tests
         }
 
         /// <summary>
-        /// Ana runs, Ben is in the pit, Chen is out (DNF), Dora has finished; a track name of its
-        /// own tells this ranking from an earlier test's.
+        /// Ana and Eve run, Ben is in the pit, Chen is out (DNF), Dora has finished; a track name
+        /// of its own tells this ranking from an earlier test's.
         /// </summary>
         private void SendRanking()
         {
             string track = "Sebring " + Guid.NewGuid();
-            Send("track 4 " + track, "rank 13 4 0 1 90 Dora", "rank 10 1 0 0 0 Ana", "rank 11 2 1 0 12.5 Ben", "rank 12 3 0 2 83.25 Chen Wu", "ranked 2");
+            Send("track 5 " + track, "rank 14 5 0 0 95 Eve", "rank 13 4 0 1 90 Dora", "rank 10 1 0 0 0 Ana", "rank 11 2 1 0 12.5 Ben", "rank 12 3 0 2 83.25 Chen Wu", "ranked 2");
             WaitFor(() => Program.configuration.trackName == track && !Program.DriverList.Contains(null));
             while (plugin.Available > 0)
             {
@@ -127,8 +127,8 @@ namespace TalsaZo.Tests
         public void RanksFillTheDriverListInPlaceOrder()
         {
             SendRanking();
-            Assert.Equal(new[] { 10, 11, 12, 13 }, Program.DriverList.Select(rank => rank.slotId));
-            Assert.Equal(new[] { false, true, false, false }, Program.DriverList.Select(rank => rank.isInPit));
+            Assert.Equal(new[] { 10, 11, 12, 13, 14 }, Program.DriverList.Select(rank => rank.slotId));
+            Assert.Equal(new[] { false, true, false, false, false }, Program.DriverList.Select(rank => rank.isInPit));
             Assert.Equal("Chen Wu", Program.DriverList[2].name);
             Assert.Equal(2, Program.DriverList[2].finishStatus);
             Assert.Equal(83.25f, Program.DriverList[2].timeBehindLeader);
@@ -156,9 +156,9 @@ namespace TalsaZo.Tests
         }
 
         [Theory]
-        [InlineData(true, new[] { 10, 13, 10 })]
-        [InlineData(false, new[] { 10, 11, 13, 10 })]
-        public void CameraCyclesRunningDriversAndSkipsPitWhenExcluded(bool excludePit, int[] expected)
+        [InlineData(true, new[] { 10, 14, 10 })]
+        [InlineData(false, new[] { 10, 11, 14, 10 })]
+        public void CameraCyclesRacingDriversAndSkipsPitWhenExcluded(bool excludePit, int[] expected)
         {
             SendRanking();
             CycleAllDriversCamera camera = new CycleAllDriversCamera(3, excludePit, 0);

@@ -100,8 +100,8 @@ namespace TalsaZo.Camera
                         continue;
                     if (excludePit && position.isInPit)
                         continue;
-                    // Values above 1 mean the driver is no longer running.
-                    if (position.finishStatus > 1)
+                    // Values above 0 (finished, DNF, DQ) mean the driver is no longer racing.
+                    if (position.finishStatus > 0)
                         continue;
 
                     viewedSlotId = position.slotId;
