@@ -36,12 +36,13 @@ namespace TalsaZo.Listener.Processors
                 try
                 {
                     string path = PluginListenerThread.getString(data, 1, 800);
-                    if (path.LastIndexOf("\\") < 0)
+                    int pos = path.LastIndexOf("\\");
+                    if (pos < 0)
                     {
                         throw new FileNotFoundException("No folder in the user data path " + path);
                     }
                     PlayerFile player;
-                    using (FileStream stream = File.OpenRead(Path.Combine(path.Substring(0, path.LastIndexOf("\\")), "player.JSON")))
+                    using (FileStream stream = File.OpenRead(Path.Combine(path.Substring(0, pos), "player.JSON")))
                     {
                         player = (PlayerFile)new DataContractJsonSerializer(typeof(PlayerFile)).ReadObject(stream);
                     }
