@@ -141,6 +141,8 @@ namespace TalsaZo.Tests
         [InlineData("spin 12 13 Dora Klein", "12.000 Dora Klein spun around")]
         public void DriveEventsAddTheirLine(string line, string expected)
         {
+            // A short overtake packet is dropped, not thrown on.
+            new Listener.Processors.PluginOvertakeProcessor(null, new byte[] { 2, 1 }, (sender, driveEvent) => { }).ThreadLoop(null);
             Send(line);
             WaitFor(() => Ui(() => form.lbEvents.Items.Contains(expected)));
         }

@@ -34,6 +34,7 @@ namespace TalsaZo.Listener
         public static event UserDataPathReceived UserDataPathEvent;
 
         private static Thread myThread;
+        private static UdpClient client;
 
         public static Form1 callback;
 
@@ -46,12 +47,13 @@ namespace TalsaZo.Listener
         public static void Abort()
         {
             myThread.Abort();
+            client.Close();
         }
 
         private static void ThreadLoop()
         {
             int port = Program.configuration.serverPort;
-            UdpClient client = new UdpClient(port);
+            client = new UdpClient(port);
             while (Thread.CurrentThread.IsAlive)
             {
                 IPEndPoint source = new IPEndPoint(IPAddress.Any, 0);

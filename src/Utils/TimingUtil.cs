@@ -35,6 +35,7 @@ namespace TalsaZo.Utils
                 result = "";
             }
 
+            seconds = (float)Math.Round(seconds, 3);
             int min = (int)(seconds / 60);
             int hour = min / 60;
             min = min % 60;

@@ -33,8 +33,7 @@ namespace TalsaZo.Webserver
             if (httpParams.ContainsKey(key))
             {
                 int result = defaultValue;
-                int.TryParse(httpParams[key], out result);
-                return result;
+                return int.TryParse(httpParams[key], out result) ? result : defaultValue;
             }
             else
             {

@@ -21,12 +21,12 @@ namespace TalsaZo.Listener.Processors
 
         /// <summary>
         /// Layout: time as a double at 2..9, slot id at 10..13, new place at 14, winner name at
-        /// 15..46, loser name at 47..78. The packet must hold at least 79 bytes.
+        /// 15..46, loser name at 47..78. A packet of fewer than 79 bytes is dropped.
         /// </summary>
         public void ThreadLoop(Object threadContext)
         {
-            // Without a callback the packet is not parsed at all.
-            if (callback != null)
+            // Without a callback, or when it is too short, the packet is not parsed at all.
+            if (callback != null && data.Length >= 79)
             {
                 Overtake oEntity = new Overtake();
                 
