@@ -42,7 +42,7 @@ namespace TalsaZo.Utils
             // Rounding to three decimals first keeps the millisecond step below from landing on
             // values like 249.
             seconds = (float)Math.Round(seconds - (hour * 3600 + min * 60), 3);
-            int millis = (int)(Math.Round((Double)(seconds - Math.Floor(seconds)) * 1000) + 0);
+            int millis = (int)Math.Round((seconds - Math.Floor(seconds)) * 1000);
             seconds = (int)seconds;
 
             //hh
