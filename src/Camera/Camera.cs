@@ -66,7 +66,7 @@ namespace TalsaZo.Camera
         public override void DoCheck()
         {
             //switch the camera every frequencySecond seconds
-            if (DateTime.Now.Ticks - lastCameraChange < frequencySecond * 10000000L)
+            if (DateTime.Now.Ticks - lastCameraChange < frequencySecond * TimeSpan.TicksPerSecond)
                 return;
 
             if (Program.DriverList.Count > 0)
