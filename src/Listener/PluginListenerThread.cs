@@ -15,7 +15,7 @@ namespace TalsaZo.Listener
         public delegate void WeatherDataReceived(object sender, int step, string errorMessage);
         public delegate void WidgetStatusReceived(object sender, bool[] allStatus);
 
-        public delegate void DriverRankReceived(object sender, DriverRank dirverRank);
+        public delegate void DriverRankReceived(object sender, DriverRank driverRank);
         public delegate void NumberOfDriverReceived(object sender, int numberOfDrivers);
         public delegate void RankCompletedReceived(object sender, int session);
 
